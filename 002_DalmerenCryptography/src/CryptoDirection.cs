@@ -1,0 +1,8 @@
+namespace Dalmeren.Cryptography
+{
+    public enum CryptoDirection
+    {
+        Decryption,
+        Encryption
+    }
+}

@@ -1,0 +1,7 @@
+namespace TaxiApp.Models
+{
+    public class VipOrderInsertResponse : BaseResponse
+    {
+        public string ResponseMessage { get; set; } = "";
+    }
+}
