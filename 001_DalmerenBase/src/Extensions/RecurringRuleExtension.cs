@@ -272,9 +272,9 @@ namespace Dalmeren.Base.Extensions
                         }
                     }
                     if (DateTimeExtensions.GetWeekOfYearIso8601(dt) % 2 != (rule.BiWeeklyRule.Even ? 0 : 1)) {
-                        // DayOfWeekIso8601 presumably runs 1..7 from Monday, so this moves to the
-                        // next Monday; e.g. Wednesday (3) advances 4 days.
-                        dt = dt + TimeSpan.FromDays(7 - dt.DayOfWeekIso8601());
+                        // DayOfWeekIso8601 runs 1..7 from Monday, so this moves to the next
+                        // Monday; e.g. Wednesday (3) advances 5 days.
+                        dt = dt + TimeSpan.FromDays(8 - dt.DayOfWeekIso8601());
                         dt = dt.Date + rule.GetTimeOfDay();
                     }
                     int trap = 0;
