@@ -12,6 +12,15 @@ namespace TaxiApp.Droid {
         static Resource() {
             Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+        
+        public partial class Style {
+            static Style() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Style() {
+            }
+        }
     }
 }
 #pragma warning restore 1591

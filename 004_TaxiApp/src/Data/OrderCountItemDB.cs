@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dalmeren.Gis.Adapters;
 using Dalmeren.Gis.Models;
+using TaxiApp.Interfaces;
 using TaxiApp.Models;
 using Xamarin.Forms;
 

@@ -4,8 +4,9 @@ namespace TaxiApp.Models
     {
         public static string AppApiKey = "YOUR_APP_API_KEY";
         /// <summary>
-        /// Fixed base URL TaxiAppSettingsService uses to fetch the remote settings.
+        /// Base URL TaxiAppSettingsService uses to fetch the remote settings; the setting
+        /// TAXIAPP_BASE_URL of the device points it elsewhere.
         /// </summary>
-        public static string BaseUrl => "https://taxiapp.example";
+        public static string BaseUrl => System.Environment.GetEnvironmentVariable("TAXIAPP_BASE_URL") ?? "https://taxiapp.example";
     }
 }

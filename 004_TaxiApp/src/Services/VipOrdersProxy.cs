@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TaxiApp.Models;
 using Xamarin.Essentials;
-using Dalmeren.Location;
 
 namespace TaxiApp.Services
 {
@@ -29,7 +28,7 @@ namespace TaxiApp.Services
         /// Orders in these states count as active and shorten the refresh interval from 60 s to 5
         /// s.
         /// </summary>
-        public static List<VipOrderState> activeStates = new List<VipOrderState> { VipOrderState.Assigned, VipOrderState.Processing, VipOrderState.New };
+        public static List<VipOrderState> activeStates = new List<VipOrderState> { VipOrderState.VehicleAssigned, VipOrderState.SearchingForVehicle, VipOrderState.ScheduledToFuture };
 
         /// <summary>
         /// Refetches when forced, or when the cache is older than 5 s while any order is active,

@@ -15,10 +15,10 @@ namespace TaxiApp.ValueConverters
     {
         static List<VipOrderState> cancellableStates = new List<VipOrderState>
         {
-            VipOrderState.Nothing,
-            VipOrderState.Requested,
-            VipOrderState.Ordering,
-            VipOrderState.Cancelled,
+            VipOrderState.VehicleNearby,
+            VipOrderState.VehicleAssigned,
+            VipOrderState.SearchingForVehicle,
+            VipOrderState.ScheduledToFuture,
         };
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

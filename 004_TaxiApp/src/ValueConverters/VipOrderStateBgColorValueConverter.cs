@@ -24,21 +24,21 @@ namespace TaxiApp.ValueConverters
 
                     switch (vipOrderState)
                     {
-                        case VipOrderState.Nothing:
+                        case VipOrderState.VehicleNearby:
                             colorResourceKey = "VipOrderingRedBgColor";
                             break;
-                        case VipOrderState.Requested:
+                        case VipOrderState.VehicleAssigned:
                             colorResourceKey = "VipOrderingGreenBgColor";
                             break;
-                        case VipOrderState.Ordering:
+                        case VipOrderState.SearchingForVehicle:
                             colorResourceKey = "VipOrderingYellowBgColor";
                             break;
-                        case VipOrderState.Cancelled:
+                        case VipOrderState.ScheduledToFuture:
                             colorResourceKey = "VipOrderingGreyBgColor";
                             break;
-                        // Performed and rated orders share one colour.
-                        case VipOrderState.OrderPerformed:
-                        case VipOrderState.OrderRated:
+                        // Processed and cancelled orders share one colour.
+                        case VipOrderState.OrderProcessed:
+                        case VipOrderState.OrderCanceled:
                             colorResourceKey = "VipOrderingBlueBgColor";
                             break;
                     }

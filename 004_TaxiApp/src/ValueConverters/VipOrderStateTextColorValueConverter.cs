@@ -24,21 +24,21 @@ namespace TaxiApp.ValueConverters
 
                     switch (vipOrderState)
                     {
-                        case VipOrderState.Nothing:
+                        case VipOrderState.VehicleNearby:
                             colorResourceKey = "VipOrderingRedTxtColor";
                             break;
-                        case VipOrderState.Requested:
+                        case VipOrderState.VehicleAssigned:
                             colorResourceKey = "VipOrderingGreenTxtColor";
                             break;
-                        case VipOrderState.Ordering:
+                        case VipOrderState.SearchingForVehicle:
                             colorResourceKey = "VipOrderingYellowTxtColor";
                             break;
-                        case VipOrderState.Cancelled:
+                        case VipOrderState.ScheduledToFuture:
                             colorResourceKey = "VipOrderingGreyTxtColor";
                             break;
-                        // Performed and rated orders share one colour.
-                        case VipOrderState.OrderPerformed:
-                        case VipOrderState.OrderRated:
+                        // Processed and cancelled orders share one colour.
+                        case VipOrderState.OrderProcessed:
+                        case VipOrderState.OrderCanceled:
                             colorResourceKey = "VipOrderingBlueTxtColor";
                             break;
                     }

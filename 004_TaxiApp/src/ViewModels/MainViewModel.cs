@@ -5,16 +5,12 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using Dalmeren.SerilogExtensions;
 using Serilog;
-using TaxiApp.Common;
 using TaxiApp.Data;
 using TaxiApp.Extensions;
 using TaxiApp.Models;
-using TaxiApp.Proxies;
 using TaxiApp.Services;
 using TaxiApp.ValueConverters;
 using TaxiApp.Views;
-using TaxiAppCommon.Common;
-using TaxiAppCommon.Proxies;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -80,7 +76,7 @@ namespace TaxiApp.ViewModels
                     // no data from an earlier order carries over.
                     HandleRequestNewOrder();
                     
-                    var viewModel = new OrderingViewModel();
+                    var viewModel = new OrderingViewModel(1);
                     if (viewModel.StartNewOrderCommand.CanExecute(null))
                     {
                         viewModel.StartNewOrderCommand.Execute(null);
@@ -188,8 +184,9 @@ namespace TaxiApp.ViewModels
                         UserDialogs.Instance.ShowLoading(string.Empty, MaskType.Black);
                         var settings = await TaxiAppSettingsService.FetchAsync();
                         UserDialogs.Instance.HideLoading();
+                        CompanyName = settings?.Company?.Name;
 
-                        if (Dalmeren.Base.Adapters.FlagAdapter.IsFlagSet(settings?.FlagsA ?? 0, (long)TaxiAppCommon.Constants.FlagsASettings.KeepScreenOn))
+                        if (Dalmeren.Base.Adapters.FlagAdapter.IsFlagSet(settings?.FlagsA ?? 0, (long)TaxiAppSettingsFlagValue.ScreenAlwaysOn))
                         {
                             DeviceDisplay.KeepScreenOn = true;
                         }

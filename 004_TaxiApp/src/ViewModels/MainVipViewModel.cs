@@ -8,7 +8,6 @@ using TaxiApp.Models;
 using TaxiApp.Services;
 using TaxiApp.ValueConverters;
 using TaxiApp.Views;
-using TaxiAppCommon.Common;
 using Xamarin.Forms;
 
 namespace TaxiApp.ViewModels
@@ -168,10 +167,10 @@ namespace TaxiApp.ViewModels
                 return;
             }
 
-            // A null order is treated as Deleted. The detail view opens only when the converter
+            // A null order is treated as OrderCanceled. The detail view opens only when the converter
             // reports the state as cancellable.
             var cvt = new IsVipOrderStateCancellableValueConverter();
-            if (!((bool)cvt.Convert(vipOrder?.VipOrderState ?? VipOrderState.Deleted,
+            if (!((bool)cvt.Convert(vipOrder?.VipOrderState ?? VipOrderState.OrderCanceled,
                 typeof(bool), null, null)))
             {
                 return;

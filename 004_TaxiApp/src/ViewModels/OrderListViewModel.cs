@@ -9,7 +9,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TaxiApp.Annotations;
 using TaxiApp.Builder;
 using TaxiApp.Models;
 using TaxiApp.Services;

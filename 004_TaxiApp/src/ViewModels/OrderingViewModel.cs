@@ -1,5 +1,7 @@
 using Acr.UserDialogs;
 using Dalmeren.Base.Adapters;
+using Dalmeren.Base.Extensions;
+using Dalmeren.Gis.Adapters;
 using Dalmeren.Gis.Models;
 using Dalmeren.SerilogExtensions;
 using Dalmeren.Web.WebService;
@@ -492,6 +494,9 @@ namespace TaxiApp.ViewModels
                 // Clearing first also empties the picker lists, so later street, postcode and city
                 // pickers fall back to search.
                 ClearAddresses();
+                // The house number is still to come, so the position is found by verification.
+                NewOrder.Instance.pos_latitude = 0;
+                NewOrder.Instance.pos_longitude = 0;
                 OrderStreet = geoPoiAddressMatch.StreetName;
                 // Search results give no house number, so the user must type one. That leaves
                 // OrderCompleteExceptHouseNumber true.
@@ -563,6 +568,9 @@ namespace TaxiApp.ViewModels
                 listAddressCities = geoPostCodes.Select(x => x.CityName).ToList();
 
                 OrderPoiName = string.Empty;
+                NewOrder.Instance.pos_latitude = _OrderGpsLocation.Latitude;
+                NewOrder.Instance.pos_longitude = _OrderGpsLocation.Longitude;
+                NewOrder.Instance.pos_accuracy = (int)(_OrderGpsLocation.Accuracy ?? 0);
                 // The chosen address comes from VerifiedAddress. The lists above only feed the
                 // pickers.
                 OrderStreet = verifiedAddresses?.VerifiedAddress?.StreetName;
@@ -704,31 +712,45 @@ namespace TaxiApp.ViewModels
             // page's position.
             HandleRequestNewOrder();
 
-            // Walks the navigation stack from its root. MainPage triggers a modal pop and each
-            // ordering page a normal pop; any other page, or an exception during a pop, ends the
-            // loop.
-            var orderingPages = Application.Current.MainPage.Navigation.NavigationStack;
-            foreach (var orderingPage in orderingPages)
+            // This page's address becomes its route point, with the position it was picked with;
+            // an address typed after a search gets its position from the verification. A
+            // destination left empty adds no route point.
+            if (!string.IsNullOrEmpty(OrderStreet))
             {
-                try
+                var address = new GeoPoiAddress
                 {
-                    if (orderingPage is MainPage)
-                    {
-                        await Application.Current.MainPage.Navigation.PopModalAsync();
-                        continue;
-                    }
-                    if (orderingPage.BindingContext is OrderingViewModel orderingViewModel)
-                    {
-                        await _Navigation.PopAsync(true);
-                        continue;
-                    }
-                }
-                catch (Exception exception)
+                    PoiName = OrderPoiName,
+                    StreetName = OrderStreet,
+                    HouseNumber = OrderHouseNumber,
+                    PostalCode = OrderPostalCode,
+                    CityName = OrderCity
+                };
+                var position = new GeoPosition { Latitude = NewOrder.Instance.pos_latitude, Longitude = NewOrder.Instance.pos_longitude, PrecisionMeters = NewOrder.Instance.pos_accuracy };
+                if (GeoPositionAdapter.ValidPosition(position))
                 {
-                    Console.WriteLine(exception.Message);
+                    address.BuildingPosition = position;
+                    address.WaypointPosition = position;
                 }
-                break;
+                else
+                {
+                    await VerificationProxy.Instance.UpdateVerifiedAdressAsync(address);
+                }
+                OrderInsertRequestSingleton.Instance.OrderRoutePoints = OrderInsertRequestSingleton.Instance.OrderRoutePoints.Concat(new[] { address }).ToList();
             }
+
+            if (IsFirstAddress)
+            {
+                OrderInsertRequestSingleton.Instance.PreBookingSelected = PreBookingSelected;
+                OrderInsertRequestSingleton.Instance.PreBookingTime = PreBookingTime.Date + PreBookingTimeOfDay;
+                OrderInsertRequestSingleton.Instance.Note = OrderNote;
+
+                if (TaxiAppSettingsService.TaxiAppSettings?.Ordering?.TillAddressEnable == true)
+                {
+                    await _Navigation.PushAsync(new OrderingPage(new OrderingViewModel(2)));
+                    return;
+                }
+            }
+            await _Navigation.PushAsync(new ConfirmOrderPage(new ConfirmOrderViewModel()));
         });
 
         public ICommand StartNewOrderCommand => new Command(() =>

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using TaxiApp.Annotations;
 using TaxiApp.Builder;
 using TaxiApp.Models;
 using TaxiApp.Services;
@@ -48,6 +47,7 @@ namespace TaxiApp.ViewModels
         private string _startAddress;
         private bool _enableDestinationAddress;
         private bool _enableAccounts;
+        private bool _enableQualities;
         private string _destinationAddress;
         private List<AccountModel> _accounts;
         private bool _enableNote;
@@ -144,6 +144,17 @@ namespace TaxiApp.ViewModels
                 OnPropertyChanged();
             }
         }
+        public bool EnableQualities
+        {
+            get => _enableQualities;
+            set
+            {
+                if (_enableQualities == value)
+                    return;
+                _enableQualities = value;
+                OnPropertyChanged();
+            }
+        }
         public List<AccountModel> Accounts
         {
             get => _accounts;
@@ -221,6 +232,7 @@ namespace TaxiApp.ViewModels
             // into 0, so accounts are disabled.
             EnableAccounts = (TaxiAppSettingsService.TaxiAppSettings.Vip?.Accounts?.Count()).GetValueOrDefault() > 0;
             Accounts = TaxiAppSettingsService.TaxiAppSettings.Vip?.Accounts;
+            EnableQualities = (TaxiAppSettingsService.TaxiAppSettings.Vip?.Qualities?.Count ?? 0) > 0;
             EnableDestinationAddress = TaxiAppSettingsService.TaxiAppSettings.Vip?.EnableDestinationAddress ?? false;
             EnableNote = TaxiAppSettingsService.TaxiAppSettings.Vip?.EnableNote ?? false;
 
