@@ -173,6 +173,11 @@ namespace Backend
                     order.VehicleGeoPosition = new GeoPosition { Latitude = vehicle.Position.Latitude, Longitude = vehicle.Position.Longitude, PrecisionMeters = 10 };
                 }
                 orders.Add((phone, order));
+                // The dispatch sees the whole order: route, options, note and time.
+                Console.Out.WriteLine($"Order {order.Id} for {phone}: {string.Join(" -> ", route.Select(AddressToStringAdapter.ToString))}" +
+                    $"; options: {string.Join(",", (request.Qualities ?? new List<SettingsOrderingQuality>()).Select(q => q.Name))}" +
+                    $"; note: {order.Note}; time: {(request.PreBookingSelected ? request.PreBookingTime.ToString("yyyy-MM-dd HH:mm") : "now")}");
+                Console.Out.Flush();
                 response.Success = true;
                 response.ResponseMessage = vehicle != null ? $"Vogn #{vehicle.Number} er på vej."
                     : request.PreBookingSelected ? "Forudbestilling modtaget." : "Afventer ledig vogn.";

@@ -90,6 +90,11 @@ namespace TaxiApp.Tests.Jobs
             }
         }
 
+        /// <summary>
+        /// The orders the backend stored, as it writes them.
+        /// </summary>
+        public string[] StoredOrders => output.Where(l => l.StartsWith("Order ")).ToArray();
+
         public void Dispose()
         {
             try { process.Kill(true); } catch (InvalidOperationException) { }
