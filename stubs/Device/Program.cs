@@ -43,7 +43,8 @@
 //   List: N rows[, pull to refresh][, refreshing]
 //   N. text | text                   list rows, numbered from 1 across the screen; a row shows its
 //                                    ItemTemplate's visible label texts (check boxes as [x] / [ ],
-//                                    buttons as [Text]) joined by " | "
+//                                    buttons as [Text]) joined by " | ", then " (background
+//                                    #RRGGBB)" when the row's view has a background colour
 //   Group: text                      a group header in a grouped list
 // Any of the controls may end in " (focused)", " (read-only)", " (disabled)", a row in
 // " (selected)" or " (disabled)". After the page come the overlays, oldest first:

@@ -455,7 +455,9 @@ namespace DeviceStandIn
             var selected = list.SelectionMode != ListViewSelectionMode.None && list.SelectedItem != null
                 && Equals(list.SelectedItem, cell.BindingContext);
             var enabled = cell.IsEnabled && list.IsEnabled;
-            var line = number + ". " + text + (selected ? " (selected)" : "") + (enabled ? "" : " (disabled)");
+            var background = (cell as ViewCell)?.View?.BackgroundColor ?? Color.Default;
+            var line = number + ". " + text + (background != Color.Default ? " (background " + ColorText(background) + ")" : "")
+                + (selected ? " (selected)" : "") + (enabled ? "" : " (disabled)");
             var item = Add(list, line, new[] { text }.Concat(parts).ToArray());
             item.Row = number;
             item.Tap = () =>

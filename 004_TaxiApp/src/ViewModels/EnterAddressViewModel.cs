@@ -157,13 +157,8 @@ namespace TaxiApp.ViewModels
 
                     // Only the InvalidAddress state blocks completion. Every other verification
                     // state marks the address complete.
-                    if (result.VerificationState == AddressVerificationState.InvalidAddress)
-                    {
-                        InvalidAddress = true;
-                        return;
-                    }
-
-                    AddressComplete = true;
+                    InvalidAddress = result.VerificationState == AddressVerificationState.InvalidAddress;
+                    AddressComplete = !InvalidAddress;
                 });
             }
         }
