@@ -91,9 +91,18 @@ namespace TaxiApp.Tests.Jobs
         }
 
         /// <summary>
-        /// The orders the backend stored, as it writes them.
+        /// The orders the backend stored, as it writes them; waits a while for the expected count.
         /// </summary>
-        public string[] StoredOrders => output.Where(l => l.StartsWith("Order ")).ToArray();
+        public string[] StoredOrders(int expected)
+        {
+            for (var tries = 0; ; tries++)
+            {
+                var orders = output.Where(l => l.StartsWith("Order ")).ToArray();
+                if (orders.Length >= expected || tries == 100)
+                    return orders;
+                Thread.Sleep(50);
+            }
+        }
 
         public void Dispose()
         {

@@ -62,7 +62,7 @@ namespace TaxiApp.Tests.Jobs
             Assert.StartsWith("== Menu ==", thanks);
             Assert.Contains("Dialog \"Tak for Deres bestilling\"", thanks);
             Assert.Equal("Order 1 for 12345678: Kirkegade 12, 7100 Vejle -> Skolevej 3, 7120 Vejle Øst; options: Stor vogn; note: Ring på; time: now",
-                Assert.Single(backend.StoredOrders));
+                Assert.Single(backend.StoredOrders(1)));
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace TaxiApp.Tests.Jobs
             phone.Do("tap Videre");
             phone.Do("tap Bestil nu");
             phone.Do("tap Bestil");
-            Assert.Contains("Order 2 for 12345678: Søndergade 7, 7100 Vejle;", backend.StoredOrders.Last());
+            Assert.Contains("Order 2 for 12345678: Søndergade 7, 7100 Vejle;", backend.StoredOrders(2).Last());
         }
 
         [Fact]
@@ -125,15 +125,16 @@ namespace TaxiApp.Tests.Jobs
             using var phone = ActivatedPhone(backend);
             phone.Do("tap Bestil Taxi");
             phone.Do("tap location.png");
-            var prebooking = phone.Do("tap Forudbestilles");
-            var day = prebooking.Split('\n').Single(l => l.StartsWith("DatePicker")).Split(": ")[1];
+            phone.Do("tap Forudbestilles");
+            var day = System.DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            phone.Do($"type DatePicker = {day}");
             phone.Do("type TimePicker = 10:30");
             phone.Do("tap Videre");
             var confirm = phone.Do("tap Videre");
             Assert.DoesNotContain("Label: Destination", confirm);
             phone.Do("tap Bestil nu");
             phone.Do("tap Bestil");
-            Assert.EndsWith($"Kirkegade 12, 7100 Vejle; options: ; note: ; time: {day} 10:30", Assert.Single(backend.StoredOrders));
+            Assert.EndsWith($"Kirkegade 12, 7100 Vejle; options: ; note: ; time: {day} 10:30", Assert.Single(backend.StoredOrders(1)));
         }
 
         [Fact]
@@ -147,7 +148,7 @@ namespace TaxiApp.Tests.Jobs
             phone.Do("tap Videre");
             phone.Do("tap Bestil nu");
             Assert.StartsWith("== Menu ==", phone.Do("tap Fortryd"));
-            Assert.Empty(backend.StoredOrders);
+            Assert.Empty(backend.StoredOrders(0));
             Assert.Contains("List: 0 rows", phone.Do("tap Bestillinger"));
         }
 
