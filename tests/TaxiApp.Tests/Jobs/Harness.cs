@@ -170,6 +170,20 @@ namespace TaxiApp.Tests.Jobs
             return Do("tap Godkend aktivering");
         }
 
+        /// <summary>
+        /// Orders a taxi from the GPS position, without options, note or destination, and accepts
+        /// the double confirmation; answers the screen with the thanks.
+        /// </summary>
+        public string OrderFromGps()
+        {
+            Do("tap Bestil Taxi");
+            Do("tap location.png");
+            Do("tap Videre");
+            Do("tap Videre");
+            Do("tap Bestil nu");
+            return Do("tap Bestil");
+        }
+
         public void Dispose()
         {
             try

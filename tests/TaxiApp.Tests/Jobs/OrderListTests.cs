@@ -1,5 +1,4 @@
 using System.Text;
-using System.Threading.Tasks;
 using Dalmeren.Web.WebService;
 using TaxiApp.Models;
 using Xunit;
@@ -12,12 +11,7 @@ namespace TaxiApp.Tests.Jobs
         {
             var phone = new Phone(backend.Url, null, "--gps", "55.7100,9.5400");
             phone.Activate(backend, "12345678");
-            phone.Do("tap Bestil Taxi");
-            phone.Do("tap location.png");
-            phone.Do("tap Videre");
-            phone.Do("tap Videre");
-            phone.Do("tap Bestil nu");
-            phone.Do("tap Bestil");
+            phone.OrderFromGps();
             phone.Do("tap Ok");
             return phone;
         }
@@ -47,12 +41,7 @@ namespace TaxiApp.Tests.Jobs
             phone.Do("tap 1");
             phone.Do("tap Annuller turen");
             phone.Do("back");
-            phone.Do("tap Bestil Taxi");
-            phone.Do("tap location.png");
-            phone.Do("tap Videre");
-            phone.Do("tap Videre");
-            phone.Do("tap Bestil nu");
-            phone.Do("tap Bestil");
+            phone.OrderFromGps();
             phone.Do("tap Ok");
             var list = phone.Do("tap Bestillinger");
             Assert.Contains("1. Vogn #12 er på vej (0.8 km).", list);

@@ -17,20 +17,6 @@ namespace TaxiApp.Tests.Jobs
             return phone;
         }
 
-        /// <summary>
-        /// GPS pickup, no options or note, no destination, then "Bestil nu" and the accepted
-        /// double confirmation.
-        /// </summary>
-        static string OrderFromGps(Phone phone)
-        {
-            phone.Do("tap Bestil Taxi");
-            phone.Do("tap location.png");
-            phone.Do("tap Videre");
-            phone.Do("tap Videre");
-            phone.Do("tap Bestil nu");
-            return phone.Do("tap Bestil");
-        }
-
         [Fact]
         public void AnOrderWithGpsPickupAndDestinationIsSentAndStored()
         {
@@ -70,7 +56,7 @@ namespace TaxiApp.Tests.Jobs
         {
             using var backend = new Backend();
             using var phone = ActivatedPhone(backend);
-            OrderFromGps(phone);
+            phone.OrderFromGps();
             phone.Do("tap Ok");
             phone.Do("tap Bestil Taxi");
 
@@ -157,9 +143,9 @@ namespace TaxiApp.Tests.Jobs
         {
             using var backend = new Backend();
             using var phone = ActivatedPhone(backend);
-            OrderFromGps(phone);
+            phone.OrderFromGps();
             phone.Do("tap Ok");
-            OrderFromGps(phone);
+            phone.OrderFromGps();
             using var database = new SQLiteConnection(Path.Combine(phone.DataFolder, "OrderCount.db3"));
             Assert.Equal(2, database.ExecuteScalar<int>("select OrderCount from OrderCountItem where Street = ? and HouseNumber = ?", "Kirkegade", "12"));
         }
