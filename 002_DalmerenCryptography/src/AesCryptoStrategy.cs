@@ -59,7 +59,7 @@ namespace Dalmeren.Cryptography
 
         private ICryptoTransform CryptoTransform(CryptoDirection cryptoDirection)
         {
-            AesCryptoServiceProvider cryptoProvider = new AesCryptoServiceProvider()
+            using AesCryptoServiceProvider cryptoProvider = new AesCryptoServiceProvider()
             {
                 Mode = CipherMode.CBC,
                 Padding = PaddingMode.PKCS7,

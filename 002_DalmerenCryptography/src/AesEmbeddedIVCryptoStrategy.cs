@@ -19,6 +19,7 @@ namespace Dalmeren.Cryptography
         public override void Encrypt(Stream source, Stream destination)
         {
             BinaryWriter binWriter = new BinaryWriter(destination);
+            this.IV = InitialVector.GetRandomIV();
             binWriter.Write(this.IV);
             base.Encrypt(source, destination);
         }

@@ -19,7 +19,7 @@ namespace Dalmeren.SerilogExtensions {
             var processId = 0;
 
             try {
-                processId = Process.GetCurrentProcess()?.Id ?? 0;
+                using (var process = Process.GetCurrentProcess()) processId = process?.Id ?? 0;
             } catch (Exception) {
                 // ignore.  In sandboxed processes, it's not possible.
             }
@@ -34,7 +34,7 @@ namespace Dalmeren.SerilogExtensions {
 
             // This is guarded on its own, so a failing thread count still keeps the process id.
             try {
-                processThreadsCount = Process.GetCurrentProcess()?.Threads?.Count ?? 0;
+                using (var process = Process.GetCurrentProcess()) processThreadsCount = process?.Threads?.Count ?? 0;
             } catch (Exception) { }
 
             // ForContext returns a new logger and leaves the caller's logger untagged.

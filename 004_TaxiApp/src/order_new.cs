@@ -44,6 +44,7 @@ public class order_new
         pos_latitude = 0;
         pos_longitude = 0;
         pos_accuracy = 0;
+        odr_poiname = "";
         odr_street = "";
         odr_house_no = "";
         odr_postcode = "";

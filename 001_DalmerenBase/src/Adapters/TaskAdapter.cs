@@ -12,7 +12,8 @@ namespace Dalmeren.Base.Adapters
         {
             return new Result<bool>
             {
-                Value = source != null && source.Status == TaskStatus.Running
+                Value = source != null && source.Status == TaskStatus.Running,
+                Success = true
             };
         }
     }

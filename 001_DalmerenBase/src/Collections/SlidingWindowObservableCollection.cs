@@ -24,7 +24,7 @@ namespace Dalmeren.Base.Collections
         public void Append(T item)
         {
             // remove old data
-            var toRemove = Count - windowsSize;
+            var toRemove = Count - windowsSize + 1;
             for (var i = 0; i < toRemove; i++)
             {
                 RemoveAt(0);

@@ -286,7 +286,8 @@ namespace Dalmeren.Base.Extensions
                         weeks = 0;
                         safety++;
                     }
-                    if ((1 << (int)dt.DayOfWeek & rule.BiWeeklyRule.DayFlags) != 0) {
+                    // The exclusion skip may have left the week, so its parity is checked again.
+                    if ((1 << (int)dt.DayOfWeek & rule.BiWeeklyRule.DayFlags) != 0 && DateTimeExtensions.GetWeekOfYearIso8601(dt) % 2 == (rule.BiWeeklyRule.Even ? 0 : 1)) {
                         return (true, dt, rule, null, null);
                     }
                 }

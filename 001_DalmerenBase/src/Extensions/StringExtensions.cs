@@ -257,7 +257,7 @@ namespace Dalmeren.Base.Extensions
 						}
 						else
 						{
-							total += (int) char.GetNumericValue(imei[i]);
+							total += int.Parse(imei[i].ToString());
 						}
 					}
 

@@ -137,7 +137,9 @@ namespace TaxiApp.Data
                 }
                 else
                 {
-                    return database.Insert(item);
+                    // Insert sets the new row's ID on the item.
+                    database.Insert(item);
+                    return item.ID;
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace TaxiApp.Services
 
                 // Basic auth uses the phone number and code stored by ValidationService; the
                 // backend URL and key come from the cached app settings.
-                var restClient = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
+                using var restClient = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
                 {
                     Authenticator = new HttpBasicAuthenticator(
                         Preferences.Get("ValidationPhoneNumber", ""), Preferences.Get("ValidationCode", ""))
@@ -127,7 +127,7 @@ namespace TaxiApp.Services
 
             try
             {
-                var restClient = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
+                using var restClient = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
                 {
                     Authenticator = new HttpBasicAuthenticator(
                         Preferences.Get("ValidationPhoneNumber", ""), Preferences.Get("ValidationCode", ""))

@@ -383,11 +383,11 @@ namespace TaxiApp.ViewModels
                 {
                     if (BaseViewModel._Navigation == null) return;
 
+                    // Repeated taps while a price request is pending are ignored. The flag is
+                    // cleared in the finally block of the request that set it.
+                    if (this.GetOrderPriceCommandRunning) return;
                     try
                     {
-                        // Repeated taps while a price request is pending are ignored. The flag is
-                        // cleared in the finally block.
-                        if (this.GetOrderPriceCommandRunning) return;
                         this.GetOrderPriceCommandRunning = true;
                         UserDialogs.Instance.ShowLoading("Beregner...");
 
@@ -441,19 +441,20 @@ namespace TaxiApp.ViewModels
             {
                 if (BaseViewModel._Navigation == null) return;
 
+                // This check sits before the try, so its early return leaves the flag and the
+                // overlay to the insert that is running.
+                if (this.OrderInsertCommandRunning)
+                {
+                    Log.Logger.Here().Information("OrderInsert allready running");
+                    return;
+                }
+
                 UserDialogs.Instance.ShowLoading("Vent venligst");
 
                 String orderErrorMessage = null;
 
                 try
                 {
-                    // This check sits inside the try, so its early return still passes through the
-                    // finally block, which clears the flag.
-                    if (this.OrderInsertCommandRunning)
-                    {
-                        Log.Logger.Here().Information("OrderInsert allready running");
-                        return;
-                    }
                     this.OrderInsertCommandRunning = true;
 
                     var webClient = new ClientJsonAesEncrypted()
@@ -524,8 +525,8 @@ namespace TaxiApp.ViewModels
                 }
                 finally
                 {
-                    // HideLoading runs again here because the early return above skips every other
-                    // hide call.
+                    // HideLoading runs again here, so no way out of the insert leaves the overlay
+                    // shown.
                     UserDialogs.Instance.HideLoading();
                     this.OrderInsertCommandRunning = false;
                 }

@@ -809,6 +809,7 @@ namespace TaxiApp.ViewModels
             {
                 NewOrder.Instance.pos_latitude = FavoritesViewModel.Instance.SelectedOrderCountItem.Latitude;
                 NewOrder.Instance.pos_longitude = FavoritesViewModel.Instance.SelectedOrderCountItem.Longitude;
+                OrderPoiName = string.Empty;
                 OrderStreet = FavoritesViewModel.Instance.SelectedOrderCountItem.Street;
                 OrderHouseNumber = FavoritesViewModel.Instance.SelectedOrderCountItem.HouseNumber;
                 OrderPostalCode = FavoritesViewModel.Instance.SelectedOrderCountItem.PostalCode;

@@ -301,22 +301,23 @@ namespace TaxiApp.ViewModels
                 return;
             }
 
+            // Returns without sending while an earlier send has set the flag, and leaves the flag
+            // and the overlay to that send.
+            if (VipOrderInsertCommandRunning)
+            {
+                Log.Logger.Here().Information("VipOrderInsert allready running");
+                return;
+            }
+
             UserDialogs.Instance.ShowLoading("Vent venligst", MaskType.Black);
 
             string orderErrorMessage = null;
             try
             {
-                // Returns without sending while an earlier send has set the flag. The finally
-                // block still runs on this return.
-                if (VipOrderInsertCommandRunning)
-                {
-                    Log.Logger.Here().Information("VipOrderInsert allready running");
-                    return;
-                }
                 VipOrderInsertCommandRunning = true;
                 // Basic authentication uses the phone number and validation code saved by
                 // validation. Both are empty strings if none was saved.
-                var client = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
+                using var client = new RestClient(new RestClientOptions(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultUrl)
                 {
                     Authenticator = new HttpBasicAuthenticator(
                     Preferences.Get("ValidationPhoneNumber", ""),
@@ -378,8 +379,8 @@ namespace TaxiApp.ViewModels
             }
             finally
             {
-                // Runs on every exit, including the early returns, so the overlay is hidden and
-                // the flag cleared.
+                // Runs on every exit after the flag is set, including the early return without an
+                // account, so the overlay is hidden and the flag cleared.
                 UserDialogs.Instance.HideLoading();
                 VipOrderInsertCommandRunning = false;
             }

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
+using Dalmeren.Base.Collections;
 using Dalmeren.Base.Adapters;
 using Dalmeren.Base.Extensions;
 using Xunit;
@@ -81,6 +83,23 @@ namespace TaxiApp.Tests.Libraries
             Assert.False(TimeAdapter.IsTimeWindowAInside(a1, a2, a2, a2.AddHours(1)));
             Assert.Equal(new DateTime(2026, 12, 14, 8, 5, 0), TimeAdapter.GetSecondsStripped(a1.AddMinutes(5).AddSeconds(7)));
             Assert.False(TimeAdapter.ConvertTimeZone(a1, "Nowhere/Zone", "UTC").Success);
+        }
+
+        [Fact]
+        public void TaskAdapterAnswersWithSuccess()
+        {
+            var running = TaskAdapter.IsRunning(Task.CompletedTask);
+            Assert.True(running.Success);
+            Assert.False(running.Value);
+        }
+
+        [Fact]
+        public void SlidingWindowKeepsItsSize()
+        {
+            var window = new SlidingWindowObservableCollection<int>(3);
+            foreach (var item in new[] { 1, 2, 3, 4 })
+                window.Append(item);
+            Assert.Equal(new[] { 2, 3, 4 }, window);
         }
     }
 }

@@ -34,6 +34,12 @@ namespace TaxiApp.Tests.Libraries
             var encryptedBytes = crypto.Encrypt(bytes);
             // The random IV travels in the first 16 bytes, so a fresh instance can decrypt.
             Assert.Equal(bytes, new Crypto(new AesEmbeddedIVCryptoStrategy(Key)).Decrypt(encryptedBytes));
+
+            // Each encryption draws a new IV, also after the same instance has decrypted a message.
+            Assert.NotEqual(encrypted, crypto.Encrypt("Hej med dig æøå"));
+            var strategy = new AesEmbeddedIVCryptoStrategy(Key);
+            new Crypto(strategy).Decrypt(encryptedBytes);
+            Assert.NotEqual(encryptedBytes.Take(16), new Crypto(strategy).Encrypt(bytes).Take(16));
         }
 
         [Fact]

@@ -41,6 +41,11 @@ namespace TaxiApp.Tests.Libraries
 
             schedule.Rules[0].BiWeeklyRule.Even = false;
             Assert.Equal(new DateTime(2026, 12, 20, 8, 0, 0), schedule.GetNext(Monday).dt);
+
+            // Tuesdays of odd weeks, excluded until Tuesday 22 December (week 52): the next is 29 December (week 53).
+            schedule.Rules[0].BiWeeklyRule.DayFlags = 0x4;
+            schedule.Rules.Add(new RecurringRule { IntervalRule = new RecurringIntervalRule { From = Monday.Date, Till = new DateTime(2026, 12, 22) }, Exclude = true });
+            Assert.Equal(new DateTime(2026, 12, 29, 8, 0, 0), schedule.GetNext(Monday).dt);
         }
 
         [Fact]
