@@ -20,6 +20,6 @@ public class GeoUtils
 
     // 6378160 is the earth radius in metres used here; the arc length is radius times the central
     // angle.
-    return (int)(2 * Math.Atan2(Math.Sqrt(a1), Math.Sqrt(1 - a1)) * 6.3781600000000E+0006);
+    return (int)(2 * Math.Atan2(Math.Sqrt(a1), Math.Sqrt(1 - a1)) * 6378160);
   }
 }

@@ -23,17 +23,17 @@ namespace Dalmeren.Base.Adapters
             {
                 // ConvertTime throws when the Kind does not match the source zone, so Kind is
                 // reset to Unspecified to treat source as a time in sourceTimeZoneName.
-                DateTime timeUtc = DateTime.SpecifyKind(
+                DateTime sourceTime = DateTime.SpecifyKind(
                     source,
                     DateTimeKind.Unspecified);
 
-                TimeZoneInfo utcTimeZone = TimeZoneInfo.FindSystemTimeZoneById(
+                TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(
                     sourceTimeZoneName);
 
-                TimeZoneInfo estTimeZone = TimeZoneInfo.FindSystemTimeZoneById(
+                TimeZoneInfo destinationTimeZone = TimeZoneInfo.FindSystemTimeZoneById(
                     destinationTimeZoneName);
                 
-                result.Value = TimeZoneInfo.ConvertTime(timeUtc, utcTimeZone, estTimeZone);
+                result.Value = TimeZoneInfo.ConvertTime(sourceTime, sourceTimeZone, destinationTimeZone);
 
                 // Marks the result as Utc so later conversions such as DateTimeOffset or
                 // ToLocalTime do not treat it as local time.

@@ -46,24 +46,24 @@ namespace Dalmeren.Base.Extensions
         /// </summary>
         public static IEnumerable<int> ExpandIntRange(this string s) {
 			
-			return s.Split( new char[] { ',' } ).Select( rstr => {
+			return s.Split( new char[] { ',' } ).Select( rangeText => {
 				
-				if( int.TryParse( rstr, out int plyd ) ) {
+				if( int.TryParse( rangeText, out int number ) ) {
 					return new {
-						Start = plyd,
-						End = plyd,
+						Start = number,
+						End = number,
 					};
 
 				} else {
 
-					string mtch = new string( ( "+-".Any( c => rstr[0] == c )
-						? rstr.Take( 1 ).Concat( rstr.Skip( 1 ).TakeWhile( char.IsDigit ) )
-						: rstr.TakeWhile( char.IsDigit ) ).ToArray() );
+					string startText = new string( ( "+-".Any( c => rangeText[0] == c )
+						? rangeText.Take( 1 ).Concat( rangeText.Skip( 1 ).TakeWhile( char.IsDigit ) )
+						: rangeText.TakeWhile( char.IsDigit ) ).ToArray() );
 					// Skips the start number and the single separator character after it.
-					rstr = rstr.Substring( mtch.Length + 1, rstr.Length - mtch.Length - 1 );
+					rangeText = rangeText.Substring( startText.Length + 1, rangeText.Length - startText.Length - 1 );
 					return new {
-						Start = int.Parse( mtch ),
-						End = int.Parse( rstr ),
+						Start = int.Parse( startText ),
+						End = int.Parse( rangeText ),
 					};
 
 				}

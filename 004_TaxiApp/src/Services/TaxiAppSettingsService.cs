@@ -6,7 +6,6 @@ using TaxiApp.Builder;
 using TaxiApp.Factory;
 using TaxiApp.Models;
 using Dalmeren.Web.WebService;
-using TaxiApp.Models;
 
 namespace TaxiApp.Services
 {

@@ -7,7 +7,6 @@ using TaxiApp.Builder;
 using TaxiApp.Models;
 using Xamarin.Essentials;
 using Dalmeren.Web.WebService;
-using TaxiApp.Models;
 
 namespace TaxiApp.Services
 {

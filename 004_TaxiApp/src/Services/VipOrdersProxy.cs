@@ -77,7 +77,7 @@ namespace TaxiApp.Services
                 // The key bytes are sent base64 encoded in the ApiKey header.
                 var apiKey = Convert.ToBase64String(TaxiAppSettingsService.TaxiAppSettings?.Backend?.DefaultKey);
 
-                var request = new RestRequest($"api/Orders/Vip", Method.Get)
+                var request = new RestRequest("api/Orders/Vip", Method.Get)
                     .AddHeader("ApiKey", apiKey);
 
                 request.RequestFormat = DataFormat.Json;

@@ -23,7 +23,7 @@ namespace TaxiApp.Views
         }
 
         public const string ItemTappedCommandPropertyName = nameof(ItemTappedCommand);
-        public static BindableProperty ItemTappedCommandProperty = BindableProperty.Create(propertyName: $"{nameof(ItemTappedCommand)}", returnType: typeof(ICommand), declaringType: typeof(FavoritesPage), defaultValue: default(ICommand), defaultBindingMode: BindingMode.TwoWay);
+        public static BindableProperty ItemTappedCommandProperty = BindableProperty.Create(propertyName: nameof(ItemTappedCommand), returnType: typeof(ICommand), declaringType: typeof(FavoritesPage), defaultValue: default(ICommand), defaultBindingMode: BindingMode.TwoWay);
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();

@@ -12,22 +12,22 @@ namespace TaxiApp.Views
 		/// All five command properties are two-way with a null default, so until the binding
 		/// resolves the focus handlers do nothing but unfocus.
 		/// </summary>
-		public static BindableProperty BeginPoiNameSelectionCommandProperty = BindableProperty.Create(nameof(BeginPoiNameSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay, null, null, null, null);
+		public static BindableProperty BeginPoiNameSelectionCommandProperty = BindableProperty.Create(nameof(BeginPoiNameSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay);
         public const string BeginPoiNameSelectionCommandPropertyName = nameof(BeginPoiNameSelectionCommand);
-		public static BindableProperty BeginOptionsSelectionCommandProperty = BindableProperty.Create(nameof(BeginOptionsSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay, null, null, null, null);
+		public static BindableProperty BeginOptionsSelectionCommandProperty = BindableProperty.Create(nameof(BeginOptionsSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay);
 		public const string BeginOptionsSelectionCommandPropertyName = nameof(BeginOptionsSelectionCommand);
-		public static BindableProperty BeginCitySelectionCommandProperty = BindableProperty.Create(nameof(BeginCitySelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay, null, null, null, null);
+		public static BindableProperty BeginCitySelectionCommandProperty = BindableProperty.Create(nameof(BeginCitySelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay);
 		public const string BeginCitySelectionCommandPropertyName = nameof(BeginCitySelectionCommand);
-		public static BindableProperty BeginPostalCodeSelectionCommandProperty = BindableProperty.Create(nameof(BeginPostalCodeSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay, null, null, null, null);
+		public static BindableProperty BeginPostalCodeSelectionCommandProperty = BindableProperty.Create(nameof(BeginPostalCodeSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay);
 		public const string BeginPostalCodeSelectionCommandPropertyName = nameof(BeginPostalCodeSelectionCommand);
-		public static BindableProperty BeginStreetSelectionCommandProperty = BindableProperty.Create(nameof(BeginStreetSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay, null, null, null, null);
+		public static BindableProperty BeginStreetSelectionCommandProperty = BindableProperty.Create(nameof(BeginStreetSelectionCommand), typeof(ICommand), typeof(OrderingPage), null, BindingMode.TwoWay);
 		public const string BeginStreetSelectionCommandPropertyName = nameof(BeginStreetSelectionCommand);
 
         /// <summary>
         /// Defaults to false, so no field is focused automatically until the view model reports the
         /// order as complete except for the house number.
         /// </summary>
-        public static BindableProperty OrderCompleteExceptHouseNumberProperty = BindableProperty.Create(nameof(OrderCompleteExceptHouseNumber), typeof(bool), typeof(OrderingPage), false, BindingMode.TwoWay, null, null, null, null);
+        public static BindableProperty OrderCompleteExceptHouseNumberProperty = BindableProperty.Create(nameof(OrderCompleteExceptHouseNumber), typeof(bool), typeof(OrderingPage), false, BindingMode.TwoWay);
         public const string OrderCompleteExceptHouseNumberPropertyName = nameof(OrderCompleteExceptHouseNumber);
         public bool OrderCompleteExceptHouseNumber
         {
@@ -160,7 +160,7 @@ namespace TaxiApp.Views
 
 			// A null command or one whose CanExecute is false leaves the tap with no effect beyond
 			// dropping focus.
-			var cmd = BeginStreetSelectionCommand as ICommand;
+			var cmd = BeginStreetSelectionCommand;
 			if (cmd != null && cmd.CanExecute(null))
 				cmd.Execute(null);
 		}
@@ -173,7 +173,7 @@ namespace TaxiApp.Views
 			await System.Threading.Tasks.Task.Delay (10);
 			callerControl.Unfocus();
 
-            var cmd = BeginPostalCodeSelectionCommand as ICommand;
+            var cmd = BeginPostalCodeSelectionCommand;
 			if (cmd != null && cmd.CanExecute(null))
 				cmd.Execute(null);
 		}
@@ -186,7 +186,7 @@ namespace TaxiApp.Views
 			await System.Threading.Tasks.Task.Delay (10);
 			callerControl.Unfocus();
 
-			var cmd = BeginCitySelectionCommand as ICommand;
+			var cmd = BeginCitySelectionCommand;
 			if (cmd != null && cmd.CanExecute(null))
 				cmd.Execute(null);
 		}
@@ -199,7 +199,7 @@ namespace TaxiApp.Views
 			await System.Threading.Tasks.Task.Delay (10);
 			callerControl.Unfocus();
 
-			var cmd = BeginPoiNameSelectionCommand as ICommand;
+			var cmd = BeginPoiNameSelectionCommand;
 			if (cmd != null && cmd.CanExecute(null))
 				cmd.Execute(null);
 		}
@@ -212,7 +212,7 @@ namespace TaxiApp.Views
 			await System.Threading.Tasks.Task.Delay (10);
 			callerControl.Unfocus();
 
-			var cmd = BeginOptionsSelectionCommand as ICommand;
+			var cmd = BeginOptionsSelectionCommand;
 			if (cmd != null && cmd.CanExecute(null))
 				cmd.Execute(null);
 		}
