@@ -40,7 +40,7 @@ namespace TaxiApp.Views {
         public static BindableProperty BeginStreetSelectionCommandProperty =
             BindableProperty.Create(BeginStreetSelectionCommandPropertyName,
                 typeof(ICommand),
-                typeof(OrderingVipView),
+                typeof(EnterAddressView),
                 null,
                 BindingMode.OneWay);
 
